@@ -161,7 +161,7 @@ namespace ColorCrunch.Game
 
             for (var column = 0; column < QueuedCount; ++column)
             {
-                var queuedTile = Instantiate(TilePrefab, TileContainer);
+                var queuedTile = Instantiate(TilePrefab, QueuedContainer);
                 var queuedTileScript = queuedTile.GetComponentInChildren<Tile>();
                 queuedTileScript.gameObject.name = $"Queued Tile {column}";
                 queuedTileScript.Init(this, queuedTile, Tile.TileType.QUEUED, 0, 0, UnityEngine.Random.Range(0, TileViewsInUse.Count));
