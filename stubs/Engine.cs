@@ -44,7 +44,7 @@ namespace UnityEngine
         internal bool kept;
 
         public Transform transform { get; }
-        public bool activeSelf { get; private set; } = true;
+        public bool activeSelf { get; internal set; } = true;
         public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public GameObject(string name)
@@ -92,8 +92,6 @@ namespace UnityEngine
                 Engine.Sleep();
             }
         }
-
-        internal void CopyActive(GameObject from) => activeSelf = from.activeSelf;
     }
 
     /// <summary>
@@ -433,8 +431,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name + "(Clone)");
-            copy.CopyActive(source);
+            var copy = new GameObject(source.name + "(Clone)") { activeSelf = source.activeSelf };
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localScale = source.transform.localScale;
             map[source] = copy;
