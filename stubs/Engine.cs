@@ -129,6 +129,8 @@ namespace UnityEngine
             Engine.Advance(coroutine);
             return coroutine;
         }
+
+        public void StopAllCoroutines() => Engine.Coroutines.RemoveAll(c => c.Owner == this);
     }
 
     /// <summary>

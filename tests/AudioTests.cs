@@ -61,6 +61,13 @@ namespace ColorCrunch.Tests
             Do("key R");
             Do("wait 1.2");
             Assert.Equal(22000f, Cutoff);
+
+            // Saved while the slower fade out still runs: the fade in has the last word.
+            App.Instance.Music.FadeOutTime = 2f;
+            Do("wait 59.5");
+            Do("click saveme");
+            Do("wait 2");
+            Assert.Equal(22000f, Cutoff);
         }
     }
 }

@@ -77,11 +77,14 @@ namespace ColorCrunch.Audio
 
 		public void FadeOut()
 		{
+			// Only one fade runs at a time, or the older one would snap to its target last.
+			StopAllCoroutines();
 			StartCoroutine(FadeOutMusic());
 		}
 
 		public void FadeIn()
 		{
+			StopAllCoroutines();
 			StartCoroutine(FadeInMusic());
 		}
 	}

@@ -125,10 +125,10 @@ namespace ColorCrunch.Game
             // cells to spare.
             var wallsTarget = App.Instance.GameTypeValue == App.GameType.BOOSTED && App.Instance.BoostTypeValue == App.BoostType.BIGGER_GRID ? WallsBigGridMode : WallsNormalGridMode;
             // Wall indices are unique, so the loop keeps drawing until it has exactly wallsTarget
-            // distinct cells; the target must stay below the cell count or it cannot finish.
+            // distinct cells; the target must not exceed the cell count or it cannot finish.
             while (walls.Count < wallsTarget)
             {
-                var index = UnityEngine.Random.Range(0, (GridSizeInUse * GridSizeInUse)-1);
+                var index = UnityEngine.Random.Range(0, GridSizeInUse * GridSizeInUse);
                 if (!walls.Contains(index))
                 {
                     walls.Add(index);
