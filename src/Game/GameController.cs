@@ -154,7 +154,7 @@ namespace ColorCrunch.Game
                     var tileScript = tile.GetComponentInChildren<Tile>();
                     tileScript.gameObject.name = $"Tile ({column}, {row})";
                     // Grid tiles start empty (-1); only queued tiles get a colour at creation.
-                    tileScript.Init(this, tile, Tile.TileType.NORMAL, row, column, -1);
+                    tileScript.Init(this, tile, Tile.TileType.NORMAL, row, column, Tile.DEFAULT_INDEX);
                     tiles.Add(tileScript);
                 }
             }
@@ -289,7 +289,7 @@ namespace ColorCrunch.Game
                     StartCoroutine(DoTileScorePopup(tile.transform.position, string.Format(BurstTileFormatString, scorePerTile)));
                     Instantiate(burstEffect.Visuals, tile.transform.position, Quaternion.identity).SetColour(TileViewsInUse[tile.Index].Colour);
                     // Clearing the index last lets the effect above read the tile's colour first.
-                    tile.SetIndex(-1);
+                    tile.SetIndex(Tile.DEFAULT_INDEX);
                 }
             }
         }
@@ -379,7 +379,7 @@ namespace ColorCrunch.Game
                 var chained = GetChainedFrom(t, new HashSet<Tile>());
                 // Empty tiles also chain with each other, so they are excluded here; only coloured
                 // groups count as bursts.
-                if (t.Index != -1 && chained.Count >= BurstSize)
+                if (t.Index != Tile.DEFAULT_INDEX && chained.Count >= BurstSize)
                 {
                     return true;
                 }
@@ -518,12 +518,12 @@ namespace ColorCrunch.Game
                     thrown.transform.localScale = t.TileParent.transform.localScale;
 
                     var spriteRenderer = thrown.GetComponent<SpriteRenderer>();
-                    spriteRenderer.color = t.Index == -1 ? DefaultTile.Colour : TileViewsInUse[t.Index].Colour;
-                    spriteRenderer.sprite = t.Index == -1 ? DefaultTile.Sprite : TileViewsInUse[t.Index].Sprite;
+                    spriteRenderer.color = t.Index == Tile.DEFAULT_INDEX ? DefaultTile.Colour : TileViewsInUse[t.Index].Colour;
+                    spriteRenderer.sprite = t.Index == Tile.DEFAULT_INDEX ? DefaultTile.Sprite : TileViewsInUse[t.Index].Sprite;
 
                     Destroy(thrown, 5f);
 
-                    t.SetIndex(-1);
+                    t.SetIndex(Tile.DEFAULT_INDEX);
 
                     CamShaker.Shake(0.75f);
                     App.Instance.Sound.Play(SoundPlayer.SoundType.FILL_GRID);

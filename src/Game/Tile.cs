@@ -35,7 +35,7 @@ namespace ColorCrunch.Game
         Animator animator;
 
         [HideInInspector]
-        public bool IsEmpty => Index == -1;
+        public bool IsEmpty => Index == DEFAULT_INDEX;
 
         void Awake()
         {
@@ -103,8 +103,8 @@ namespace ColorCrunch.Game
         public void SetIndex(int index)
         {
             Index = index;
-            spriteRenderer.color = Index == -1 ? Controller.DefaultTile.Colour : Controller.TileViewsInUse[Index].Colour;
-            spriteRenderer.sprite = Index == -1 ? Controller.DefaultTile.Sprite : Controller.TileViewsInUse[Index].Sprite;
+            spriteRenderer.color = Index == DEFAULT_INDEX ? Controller.DefaultTile.Colour : Controller.TileViewsInUse[Index].Colour;
+            spriteRenderer.sprite = Index == DEFAULT_INDEX ? Controller.DefaultTile.Sprite : Controller.TileViewsInUse[Index].Sprite;
         }
     }
 }
