@@ -223,12 +223,12 @@ namespace ColorCrunch.Game
             {
                 // Tiles are centred in the playing area; rows grow downward, so row 0 is the top
                 // row.
-                var scaleX = PlayingArea.bounds.center.x - width / 2f + ideal / 2f + ideal * tile.Column;
-                var scaleY = PlayingArea.bounds.center.y + height / 2f - ideal / 2f - ideal * tile.Row;
+                var positionX = PlayingArea.bounds.center.x - width / 2f + ideal / 2f + ideal * tile.Column;
+                var positionY = PlayingArea.bounds.center.y + height / 2f - ideal / 2f - ideal * tile.Row;
 
                 var bounds = tile.GetComponent<BoxCollider2D>().bounds;
 
-                tile.TileParent.transform.position = new Vector2(scaleX, scaleY);
+                tile.TileParent.transform.position = new Vector2(positionX, positionY);
                 // The scale makes the collider exactly one cell wide, whatever size the prefab
                 // sprite has.
                 tile.TileParent.transform.localScale = new Vector3(ideal / bounds.size.x, ideal / bounds.size.y, tile.transform.localScale.z);
@@ -245,12 +245,12 @@ namespace ColorCrunch.Game
             for (int i = 0; i < queued.Count; i++)
             {
                 var queuedTile = queued[i];
-                var scaleX = QueueArea.bounds.center.x - width / 2f + ideal / 2f + ideal * i;
-                var scaleY = QueueArea.bounds.center.y;
+                var positionX = QueueArea.bounds.center.x - width / 2f + ideal / 2f + ideal * i;
+                var positionY = QueueArea.bounds.center.y;
 
                 var bounds = queuedTile.GetComponent<BoxCollider2D>().bounds;
 
-                queuedTile.TileParent.transform.position = new Vector2(scaleX, scaleY);
+                queuedTile.TileParent.transform.position = new Vector2(positionX, positionY);
                 queuedTile.TileParent.transform.localScale = new Vector3(ideal / bounds.size.x, ideal / bounds.size.y, queuedTile.transform.localScale.z);
             }
 

@@ -56,14 +56,14 @@ namespace ColorCrunch.Game
 
             // Zero-direction raycast at the pointer; the bounds check then makes sure only the
             // tile under the pointer reports the press.
-            var ray = (Vector2)cam.ScreenToWorldPoint(Input.mousePosition);
-            var hit = Physics2D.Raycast(ray, Vector2.zero);
+            var pointerPosition = (Vector2)cam.ScreenToWorldPoint(Input.mousePosition);
+            var hit = Physics2D.Raycast(pointerPosition, Vector2.zero);
 
             if (hit && hit.collider != null && Input.GetMouseButtonDown(0))
             {
-                if (boxCollider.bounds.Contains(ray))
+                if (boxCollider.bounds.Contains(pointerPosition))
                 {
-                    Controller.TilePressed(this, ray);
+                    Controller.TilePressed(this, pointerPosition);
                 }
             }
         }
